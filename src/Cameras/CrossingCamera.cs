@@ -64,6 +64,7 @@ namespace Crossing.Cameras
         private AmbientOcclusion ambientOcclusion;
         private DepthOfField depthOfField;
         private MotionBlur motionBlur;
+        private TonemappingColorGrading tonemapping;
 
         protected override void Awake()
         {
@@ -77,6 +78,7 @@ namespace Crossing.Cameras
             ambientOcclusion = GetComponent<AmbientOcclusion>();
             depthOfField = GetComponent<DepthOfField>();
             motionBlur = GetComponent<MotionBlur>();
+            tonemapping = GetComponent<TonemappingColorGrading>();
 
             // HDR is turned off on mobile and WebGL.
             if (Application.isMobilePlatform || Application.platform == RuntimePlatform.WebGLPlayer)
@@ -118,6 +120,10 @@ namespace Crossing.Cameras
             if (motionBlur)
             {
                 motionBlur.enabled = Settings.Values.MotionBlur;
+            }
+            if (tonemapping)
+            {
+                tonemapping.enabled = Settings.Values.Tonemapping;
             }
         }
         private void Update()

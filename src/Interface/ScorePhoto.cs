@@ -89,8 +89,7 @@ namespace Crossing.Interface {
 			// Twitter Button
 			if (TwitterButton) {
 				TwitterButton.onClick.AddListener(() => {
-					// The event fires before the share call. The share button below raises no
-					// event.
+					// The event fires before the share call.
 					OnTwitterClick.Invoke(this);
 					UM_ShareUtility.TwitterShare(ScoreEvent.Text, ScoreEvent.Screenshot);
 				});
@@ -107,6 +106,7 @@ namespace Crossing.Interface {
 			// Share Button
 			if (ShareButton) {
 				ShareButton.onClick.AddListener(() => {
+					OnShareClick.Invoke(this);
 					UM_ShareUtility.ShareMedia(Application.productName, ScoreEvent.Text, ScoreEvent.Screenshot);
 				});
 			}
@@ -117,7 +117,7 @@ namespace Crossing.Interface {
 				SaveButton.onClick.AddListener(() => {
 					if (Application.platform == RuntimePlatform.WebGLPlayer) {
 						var bytes = ScoreEvent.Screenshot.EncodeToPNG();
-						var proServe = "data:image / png; base64," + Convert.ToBase64String(bytes);
+						var proServe = "data:image/png;base64," + Convert.ToBase64String(bytes);
 						var eval = string.Format("window.open('{0}', '_blank')", proServe);
 
 						Application.ExternalEval(eval);

@@ -49,7 +49,7 @@ namespace Crossing.Levels.Goals
             }
             
             // Spawn Cleanup
-            Spawns.ForEach(s => Destroy(s.gameObject));
+            Spawns.ForEach(s => Destroy(s));
             Spawns.ForEach(s => s.Spawn());
         }
 

@@ -29,8 +29,7 @@ namespace Crossing.Levels.Traffic.Abilities
 
 		public override void Power()
 		{
-			// Takes all layers; ForceLayers is not used in the query.
-			var colliders = Physics.OverlapSphere(transform.position, ForceRadius);
+			var colliders = Physics.OverlapSphere(transform.position, ForceRadius, ForceLayers);
 
 			foreach (var collider in colliders)
 			{

@@ -1,0 +1,13 @@
+using System;
+
+namespace Crossing.Levels
+{
+    /// <summary>
+    /// A playable level, named by the scene that holds it.
+    /// </summary>
+    [Serializable]
+    public class LevelInfo
+    {
+        public string SceneName;
+    }
+}

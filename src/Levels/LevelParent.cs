@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using cydarel.Utilities;
+using FullInspector;
+using UnityEngine.SceneManagement;
+
+namespace Crossing.Levels
+{
+    /// <summary>
+    /// Loads one level scene at a time next to the menu scene and reports loads and unloads.
+    /// </summary>
+    public class LevelParent : BaseBehavior
+    {
+        public static LevelParent Instance;
+
+        [InspectorCategory("Setup")]
+        public List<LevelInfo> Levels = new List<LevelInfo>();
+
+        [InspectorCategory("Debug")]
+        public Level LoadedLevel;
+
+        public SafeEvent<Level> OnLoadLevel = new SafeEvent<Level>();
+        public SafeEvent OnUnloadLevel = new SafeEvent();
+
+        private string loadedScene;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            Instance = this;
+        }
+
+        public void Load(string sceneName)
+        {
+            Unload();
+
+            SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
+            loadedScene = sceneName;
+            LoadedLevel = FindObjectOfType<Level>();
+
+            OnLoadLevel.Invoke(LoadedLevel);
+        }
+
+        public void Unload()
+        {
+            if (loadedScene == null)
+            {
+                return;
+            }
+
+            OnUnloadLevel.Invoke();
+            SceneManager.UnloadScene(loadedScene);
+            loadedScene = null;
+            LoadedLevel = null;
+        }
+    }
+}

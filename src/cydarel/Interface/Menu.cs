@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using FullInspector;
+using UnityEngine;
+
+namespace cydarel.Interface
+{
+	/// <summary>
+	/// Shows one of its child screens at a time; a change with transition gets ready after TransitionTime unscaled seconds.
+	/// </summary>
+	public class Menu : BaseBehavior
+	{
+		#region Inspector
+
+		[InspectorCategory("Setup")]
+		public MenuScreen StartScreen;
+
+		[InspectorCategory("Setup")]
+		public float TransitionTime;
+
+		#endregion
+
+		#region Variables
+
+		public MenuScreen CurrentScreen { get; private set; }
+
+		private readonly List<MenuScreen> screens = new List<MenuScreen>();
+		private MenuScreen previousScreen;
+		private float transitionLeft;
+
+		#endregion
+
+		#region Unity Methods
+
+		protected override void Awake()
+		{
+			base.Awake();
+
+			Collect(transform);
+			foreach (MenuScreen screen in screens)
+			{
+				screen.Initialize(this);
+				screen.gameObject.SetActive(false);
+			}
+		}
+
+		private void Start()
+		{
+			// A screen changed to before Start is kept.
+			if (!CurrentScreen && StartScreen)
+			{
+				ChangeScreen(StartScreen, false);
+			}
+		}
+
+		private void Update()
+		{
+			if (!CurrentScreen)
+			{
+				return;
+			}
+
+			if (CurrentScreen.InTransition)
+			{
+				transitionLeft -= Time.unscaledDeltaTime;
+				if (transitionLeft <= 0f)
+				{
+					CurrentScreen.InTransition = false;
+					CurrentScreen.StateReady();
+				}
+			}
+
+			if (CurrentScreen)
+			{
+				CurrentScreen.StateUpdate();
+			}
+		}
+
+		#endregion
+
+		#region Menu
+
+		public void ChangeScreen<T>(bool transition = false) where T : MenuScreen
+		{
+			MenuScreen screen = screens.Find(s => s is T);
+			if (!screen)
+			{
+				Debug.LogError(name + " has no screen " + typeof(T).Name);
+				return;
+			}
+
+			ChangeScreen(screen, transition);
+		}
+
+		public void Back()
+		{
+			if (previousScreen)
+			{
+				ChangeScreen(previousScreen, true);
+			}
+		}
+
+		private void ChangeScreen(MenuScreen screen, bool transition)
+		{
+			if (CurrentScreen)
+			{
+				CurrentScreen.InTransition = false;
+				CurrentScreen.StateExit();
+			}
+
+			previousScreen = CurrentScreen;
+			CurrentScreen = screen;
+			screen.InTransition = transition;
+			transitionLeft = TransitionTime;
+			screen.StateEnter();
+
+			// StateEnter may already have changed the screen again.
+			if (!transition && CurrentScreen == screen)
+			{
+				screen.StateReady();
+			}
+		}
+
+		/// <summary>
+		/// Gathers the screens under parent, inactive ones too, leaving those of nested menus out.
+		/// </summary>
+		private void Collect(Transform parent)
+		{
+			for (int i = 0; i < parent.childCount; i++)
+			{
+				Transform child = parent.GetChild(i);
+				if (child.GetComponent<Menu>())
+				{
+					continue;
+				}
+
+				MenuScreen screen = child.GetComponent<MenuScreen>();
+				if (screen)
+				{
+					screens.Add(screen);
+				}
+				Collect(child);
+			}
+		}
+
+		#endregion
+	}
+}

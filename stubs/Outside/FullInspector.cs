@@ -1,0 +1,30 @@
+// Stand-in for the FullInspector and FullSerializer editor libraries: the base behaviour, the category attribute and shared instances.
+using System;
+using UnityEngine;
+
+namespace FullInspector
+{
+    /// <summary>A MonoBehaviour whose Awake subclasses extend.</summary>
+    public class BaseBehavior : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+    }
+
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public class InspectorCategoryAttribute : Attribute
+    {
+        public readonly string Category;
+        public InspectorCategoryAttribute(string category) { Category = category; }
+    }
+
+    [Serializable]
+    public class SharedInstance<T>
+    {
+        public T Instance;
+    }
+}
+
+namespace FullSerializer
+{
+    internal static class Marker { }
+}
