@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using Backend;
 using Crossing.Cameras;
 using Crossing.Effects;
 using Crossing.Interface;
@@ -31,6 +31,18 @@ namespace Example
         public const string CityScene = "City";
         public static readonly string[] CarNames = { "Taxi", "Van" };
         public static readonly string[] HatIds = { "hat_cap", "hat_crown" };
+
+        /// <summary>
+        /// Fills the backend's catalogue and message, registers the level scene and builds the menu.
+        /// </summary>
+        public static void Start()
+        {
+            GameBackend.AddCatalogueItem(HatIds[0], "Cap", "A cap for the road.", 5);
+            GameBackend.AddCatalogueItem(HatIds[1], "Crown", "For the king of the crossing.", 500);
+            GameBackend.MessageOfTheDay = "Welcome to the crossing!";
+            Host.RegisterScene(CityScene, BuildCity);
+            Host.Build(BuildMenu);
+        }
 
         public static GameObject Make(string name, Transform parent = null, Vector3 position = default(Vector3))
         {

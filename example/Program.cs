@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Backend;
 using Crossing.Interface;
 using Crossing.Interface.Social;
 using Crossing.Levels;
@@ -23,11 +22,7 @@ namespace Example
         public static void Main()
         {
             Host.Reset();
-            GameBackend.AddCatalogueItem(GameScenes.HatIds[0], "Cap", "A cap for the road.", 5);
-            GameBackend.AddCatalogueItem(GameScenes.HatIds[1], "Crown", "For the king of the crossing.", 500);
-            GameBackend.MessageOfTheDay = "Welcome to the crossing!";
-            Host.RegisterScene(GameScenes.CityScene, GameScenes.BuildCity);
-            Host.Build(GameScenes.BuildMenu);
+            GameScenes.Start();
             Run(0.5f);
             PrintSocial();
 

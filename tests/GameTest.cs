@@ -1,0 +1,61 @@
+using System;
+using Crossing.Cameras;
+using Crossing.Interface;
+using Crossing.Levels;
+using Crossing.Levels.Setup;
+using Example;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world: tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Crossing.Tests
+{
+    /// <summary>
+    /// Each test starts on a fresh engine stand-in, with the menu built as the example builds it.
+    /// </summary>
+    public abstract class GameTest
+    {
+        protected GameTest()
+        {
+            Host.Reset();
+            Settings.Load();
+            GameScenes.Start();
+            Host.Frame();
+        }
+
+        protected static GameMenu Menu
+        {
+            get { return GameMenu.Instance; }
+        }
+
+        /// <summary>
+        /// Runs a few frames after a key tap, past the menu's transition.
+        /// </summary>
+        protected static void Tap(KeyCode key)
+        {
+            Host.Tap(key);
+            Host.Run(0.5f);
+        }
+
+        /// <summary>
+        /// Loads the level with the first car through the intro, as Play does, and waits for the
+        /// game screen.
+        /// </summary>
+        protected static void StartRun()
+        {
+            LevelConfigurator.Instance.Level = LevelParent.Instance.Levels[0];
+            LevelConfigurator.Instance.PlayerCar = PartRepository.Instance.PlayerCars[0];
+            Menu.Loading<IntroScreen>(GameScenes.CityScene);
+            Host.Frame();
+            CrossingCamera.Instance.FinishIntro();
+            Host.Run(0.5f);
+        }
+
+        protected static T Find<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+    }
+}
