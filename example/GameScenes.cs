@@ -31,14 +31,15 @@ namespace Example
         public const string CityScene = "City";
         public static readonly string[] CarNames = { "Taxi", "Van" };
         public static readonly string[] HatIds = { "hat_cap", "hat_crown" };
+        public static readonly string[] HatNames = { "Cap", "Crown" };
 
         /// <summary>
         /// Fills the backend's catalogue and message, registers the level scene and builds the menu.
         /// </summary>
         public static void Start()
         {
-            GameBackend.AddCatalogueItem(HatIds[0], "Cap", "A cap for the road.", 5);
-            GameBackend.AddCatalogueItem(HatIds[1], "Crown", "For the king of the crossing.", 500);
+            GameBackend.AddCatalogueItem(HatIds[0], HatNames[0], "A cap for the road.", 5);
+            GameBackend.AddCatalogueItem(HatIds[1], HatNames[1], "For the king of the crossing.", 500);
             GameBackend.MessageOfTheDay = "Welcome to the crossing!";
             Host.RegisterScene(CityScene, BuildCity);
             Host.Build(BuildMenu);
@@ -126,7 +127,7 @@ namespace Example
             {
                 var hat = Add<Attachment>(HatIds[i], prefabs);
                 hat.Slot = AttachmentSlot.Hat;
-                hat.Name = HatIds[i];
+                hat.Name = HatNames[i];
                 hat.StoreItemId = HatIds[i];
                 hat.gameObject.AddComponent<Rigidbody>();
                 Box(hat.gameObject, new Vector3(0.5f, 0.3f, 0.5f));
