@@ -360,7 +360,10 @@ namespace Example
             Box(zone.gameObject, new Vector3(20, 10, 40), true, new Vector3(0, 0, 20));
             if (goal)
             {
-                Add<GoalSpawn>("GoalSpawn", module.transform, new Vector3(0, 0, 20)).GoalPrefabs = new[] { goal };
+                // Spawns go once their goal is out, so a pooled module gets a fresh spawn each time.
+                var spawn = Add<GoalSpawn>(name + "GoalSpawn", prefabs);
+                spawn.GoalPrefabs = new[] { goal };
+                Add<PooledObjectPlaceholder>("GoalSpawn", module.transform, new Vector3(0, 0, 20)).Prefab = spawn.gameObject;
             }
 
             // A prop by the road, held by its joint until something breaks it.
