@@ -373,7 +373,7 @@ namespace Example
             prop.HitLayers = -1;
             prop.gameObject.AddComponent<Rigidbody>();
             Box(prop.gameObject, Vector3.one);
-            prop.gameObject.AddComponent<FixedJoint>().breakForce = 1000;
+            prop.gameObject.AddComponent<FixedJoint>().breakForce = 500;
             var actor = prop.gameObject.AddComponent<ScoreEventActor>();
             actor.Name = "Hydrant";
             actor.HitScore = 50;

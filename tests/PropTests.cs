@@ -118,11 +118,11 @@ public class PropTests : GameTest
         Assert.Empty(Clones("Hit"));
         Assert.Equal(1, LevelStats.Instance.PropsDamaged);
 
-        // Two bodies break it in one step: the break sound drowns the hit sounds.
+        // Two bodies break it in one step: the first hit's sound drowns the others.
         Throw(at + Vector3.right * 1.1f, Vector3.right * -50);
         Throw(at + Vector3.right * -1.1f, Vector3.right * 50);
         Host.Run(0.1f);
-        Assert.Equal(prop.BreakSounds, played);
+        Assert.Equal(prop.HitSounds, played);
         Assert.Single(Clones("Hit"));
         Assert.Equal(3, LevelStats.Instance.PropsDamaged);
     }

@@ -292,10 +292,12 @@ namespace UnityEngine
                     bool dynA = ba && !ba.isKinematic, dynB = bb && !bb.isKinematic;
                     if (!dynA && !dynB) continue;
                     Collision forA = Seen(b, ba, bb, point, -normal), forB = Seen(a, bb, ba, point, normal);
+                    if (entered)
+                    {
+                        Send(a, "OnCollisionEnter", forA);
+                        Send(b, "OnCollisionEnter", forB);
+                    }
                     Exchange(ba, dynA, bb, dynB, normal, dt);
-                    if (!entered) continue;
-                    Send(a, "OnCollisionEnter", forA);
-                    Send(b, "OnCollisionEnter", forB);
                 }
             }
             foreach (var pair in contacts)
