@@ -13,7 +13,7 @@ namespace Example
 {
     /// <summary>
     /// The start: builds the menu on the engine stand-in, plays one run with key presses, buys a hat
-    /// with the coins it earned, and prints what happens.
+    /// with the coins it earned, renames the player, and prints what happens.
     /// </summary>
     public static class Program
     {
@@ -62,6 +62,18 @@ namespace Example
             Host.Click(hats.BuyButton);
             Run(0.5f);
             Print("hat: " + hats.AttachmentNameText.text + ", " + hats.BuyButton.GetComponentInChildren<UnityEngine.UI.Text>().text + ", coins left " + ServiceManager.Instance.StoreService.GetCurrency());
+
+            Tap(KeyCode.Backspace, "Backspace: back");
+            Tap(KeyCode.Backspace, "Backspace: back");
+            Print("click Profile");
+            Host.Click(((MainScreen)GameMenu.Instance.CurrentScreen).ProfileButton);
+            Run(0.5f);
+            var profile = (ProfileScreen)GameMenu.Instance.CurrentScreen;
+            profile.DisplayNameInput.text = "Ace";
+            Print("profile: " + profile.UsernameText.text + ", display name typed: Ace; click Back");
+            Host.Click(profile.BackButton);
+            Run(0.5f);
+            PrintSocial();
         }
 
         private static void Tap(KeyCode key, string what)
