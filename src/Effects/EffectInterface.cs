@@ -24,10 +24,23 @@ namespace Crossing.Effects
             Instance = this;
         }
 
-        public DialogEffect Dialog(Transform target, string line, Color color)
+        /// <summary>
+        /// A speech bubble over target, replacing current; a current bubble of target's that is
+        /// still up is kept instead, unless forced.
+        /// </summary>
+        public DialogEffect Dialog(DialogEffect current, Transform target, string line, bool force)
         {
+            if (current && current.gameObject.activeSelf && current.TargetTransform == target)
+            {
+                if (!force)
+                {
+                    return current;
+                }
+                DialogPool.FastDestroy(current.gameObject);
+            }
+
             var dialog = DialogPool.Spawn().GetComponent<DialogEffect>();
-            dialog.Initialize(target, line, color);
+            dialog.Initialize(target, line, Color.white);
             return dialog;
         }
 

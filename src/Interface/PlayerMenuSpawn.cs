@@ -24,7 +24,7 @@ namespace Crossing.Interface
 		}
 
 		/// <summary>
-		/// Replaces the spawned copy with a copy of car, named as car.
+		/// Replaces the spawned copy with a copy of car.
 		/// </summary>
 		public void SpawnCar(PlayerMenuCar car)
 		{
@@ -34,7 +34,6 @@ namespace Crossing.Interface
 			}
 
 			Car = Instantiate(car, transform.position, transform.rotation);
-			Car.name = car.name;
 		}
 	}
 }

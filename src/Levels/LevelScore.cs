@@ -62,7 +62,7 @@ namespace Crossing.Levels
 
         private void OnDestroy()
         {
-            if (Coins > 0 && ServiceManager.Instance != null && ServiceManager.Instance.StoreService != null)
+            if (Coins > 0 && ServiceManager.Instance)
             {
                 ServiceManager.Instance.StoreService.AddCurrency(Coins);
             }

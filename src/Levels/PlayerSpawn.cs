@@ -19,14 +19,9 @@ namespace Crossing.Levels
             }
 
             PlayerCar car = Instantiate(configurator.PlayerCar, transform.position, transform.rotation);
-            car.name = configurator.PlayerCar.name;
-
             foreach (KeyValuePair<AttachmentSlot, Attachment> pair in configurator.Attachments)
             {
-                if (pair.Value)
-                {
-                    car.CreateAttachment(pair.Key, pair.Value);
-                }
+                car.CreateAttachment(pair.Key, pair.Value);
             }
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Backend;
 using Promises;
@@ -32,10 +31,6 @@ namespace Crossing.Services
 
 		public IPromise PurchaseItem(StoreItem item)
 		{
-			if (item == null)
-			{
-				return Promise.Rejected(new ArgumentNullException("item"));
-			}
 			return ServiceManager.Request(() => GameBackend.Purchase(item.ID));
 		}
 

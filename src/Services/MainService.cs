@@ -16,11 +16,7 @@ namespace Crossing.Services
 
 		public IPromise ChangeDisplayName(string name)
 		{
-			return ServiceManager.Request(() =>
-			{
-				GameBackend.ChangeDisplayName(name);
-				DisplayName = name;
-			});
+			return ServiceManager.Request(() => GameBackend.ChangeDisplayName(name));
 		}
 
 		public IPromise RefreshService()

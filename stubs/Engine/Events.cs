@@ -35,7 +35,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData { }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp }
 
     /// <summary>Runs the callbacks of the entries matching each pointer event it is handed.</summary>
     public class EventTrigger : MonoBehaviour
@@ -58,9 +58,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public virtual void OnPointerEnter(PointerEventData data) { Run(EventTriggerType.PointerEnter, data); }
-        public virtual void OnPointerExit(PointerEventData data) { Run(EventTriggerType.PointerExit, data); }
-        public virtual void OnPointerDown(PointerEventData data) { Run(EventTriggerType.PointerDown, data); }
-        public virtual void OnPointerUp(PointerEventData data) { Run(EventTriggerType.PointerUp, data); }
+        public void OnPointerEnter(PointerEventData data) { Run(EventTriggerType.PointerEnter, data); }
+        public void OnPointerExit(PointerEventData data) { Run(EventTriggerType.PointerExit, data); }
+        public void OnPointerDown(PointerEventData data) { Run(EventTriggerType.PointerDown, data); }
+        public void OnPointerUp(PointerEventData data) { Run(EventTriggerType.PointerUp, data); }
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 		internal Host.Slot slot;
 		internal readonly List<Component> components = new List<Component>();
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -109,7 +107,7 @@ namespace UnityEngine
 		}
 
 		// Calls the method (no parameter or one) on every MonoBehaviour of this object, enabled or not.
-		public void SendMessage(string methodName, object value = null)
+		public void SendMessage(string methodName, object value)
 		{
 			foreach (var c in components.ToArray())
 			{
@@ -150,7 +148,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
-		public void StopAllCoroutines() { Host.StopCoroutines(this); }
 	}
 
 	public sealed class Coroutine

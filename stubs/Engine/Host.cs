@@ -16,13 +16,13 @@ namespace UnityEngine
 		internal static readonly List<GameObject> Objects = new List<GameObject>();
 		internal static readonly List<(Object obj, float due)> Doomed = new List<(Object, float)>();
 		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-		internal static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		internal static HashSet<KeyCode> down = new HashSet<KeyCode>();
 		internal static Slot Default, Kept, Building;
 		static readonly List<Slot> loaded = new List<Slot>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<Component> pending = new List<Component>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>(), released = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
 		static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 		static int depth;
 		static float fixedTime;
@@ -31,7 +31,6 @@ namespace UnityEngine
 		public static Transform Prefabs { get; private set; }
 		public static RuntimePlatform Platform { get; set; }
 		public static bool IsEditor { get; set; }
-		public static bool QuitRequested { get; set; }
 		public static List<string> Logs { get; } = new List<string>();
 		internal static string DataPath { get; private set; }
 		internal static Slot NewRootSlot => Building ?? (loaded.Count > 0 ? loaded[loaded.Count - 1] : Default);
@@ -53,7 +52,7 @@ namespace UnityEngine
 			for (int pass = 0; pass < 3 && Objects.Count > 0; pass++)
 				foreach (var go in Objects.ToArray()) if ((object)go.transform.parentT == null) DestroyNow(go);
 			Objects.Clear(); Doomed.Clear(); pending.Clear(); coroutines.Clear(); loaded.Clear(); scenes.Clear();
-			held.Clear(); down.Clear(); up.Clear(); pressed.Clear(); released.Clear(); Logs.Clear();
+			held.Clear(); down.Clear(); pressed.Clear(); Logs.Clear();
 			depth = Time.frameCount = 0;
 			fixedTime = Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.levelLoad = 0;
 			(Default, Kept, Building) = (new Slot(), new Slot { name = "DontDestroyOnLoad" }, null);
@@ -64,7 +63,7 @@ namespace UnityEngine
 			QualitySettings.SetQualityLevel(0);
 			Random.rng = new System.Random(1);
 			Platform = RuntimePlatform.LinuxPlayer;
-			IsEditor = QuitRequested = false;
+			IsEditor = false;
 			DeleteDataPath();
 			DataPath = Path.Combine(Path.GetTempPath(), "crossing-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
@@ -121,9 +120,8 @@ namespace UnityEngine
 		// end-of-frame coroutines, then the deferred Destroy calls that are due.
 		public static void Frame(float dt = 1 / 60f)
 		{
-			(down, up) = (new HashSet<KeyCode>(pressed), new HashSet<KeyCode>(released));
+			down = new HashSet<KeyCode>(pressed);
 			pressed.Clear();
-			released.Clear();
 			Time.frameCount++;
 			Time.unscaledTime += Time.unscaledDeltaTime = dt;
 			float delta = Time.deltaTime = dt * Time.timeScale;
@@ -165,7 +163,7 @@ namespace UnityEngine
 		}
 
 		public static void Press(KeyCode key) { if (held.Add(key)) pressed.Add(key); }
-		public static void Release(KeyCode key) { if (held.Remove(key)) released.Add(key); }
+		public static void Release(KeyCode key) { held.Remove(key); }
 
 		public static void Tap(KeyCode key)
 		{

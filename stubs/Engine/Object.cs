@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) => !IsNull(o);
 		public override bool Equals(object o) => ReferenceEquals(this, o) || o == null && destroyed;
 		public override int GetHashCode() => base.GetHashCode();
-		public override string ToString() => name + " (" + GetType().Name + ")";
 
 		// Destroyed at the end of the frame, or after t seconds of scaled time.
 		public static void Destroy(Object obj, float t = 0f)
@@ -54,20 +53,16 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return Clone(original, null, true, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Clone(original, null, true, position, rotation); }
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace = false) where T : Object { return Clone(original, parent, instantiateInWorldSpace, null, null); }
+		public static T Instantiate<T>(T original) where T : Object { return Clone(original, null, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Clone(original, null, position, rotation); }
+		// Under parent, at the same local pose the original has.
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return Clone(original, parent, null, null); }
 
-		static T Clone<T>(T original, Transform parent, bool world, Vector3? pos, Quaternion? rot) where T : Object
+		// Clones a GameObject, or a component with its GameObject.
+		static T Clone<T>(T original, Transform parent, Vector3? pos, Quaternion? rot) where T : Object
 		{
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			var src = original as GameObject ?? (original as Component)?.gameObject;
-			if ((object)src == null)
-			{
-				var copy = (Object)((Object)original).MemberwiseClone();
-				copy.name = original.name + "(Clone)";
-				return (T)copy;
-			}
+			var src = original as GameObject ?? ((Component)(object)original).gameObject;
 			var map = new Dictionary<Object, Object>();
 			var pairs = new List<(object, object)>();
 			Host.Build(() =>
@@ -75,7 +70,7 @@ namespace UnityEngine
 				var t = Copy(src, map, pairs).transform;
 				t.gameObject.name = src.name + "(Clone)";
 				if (parent) t.SetParent(parent, false);
-				if (!parent || world)
+				else
 				{
 					t.position = pos ?? src.transform.position;
 					t.rotation = rot ?? src.transform.rotation;
@@ -92,7 +87,6 @@ namespace UnityEngine
 			Transform s = src.transform, t = go.transform;
 			t.localPosition = s.localPosition;
 			t.localRotation = s.localRotation;
-			t.localScale = s.localScale;
 			map[src] = go;
 			map[s] = t;
 			foreach (var c in src.components.ToArray())
@@ -107,15 +101,14 @@ namespace UnityEngine
 			return go;
 		}
 
-		// Copies the serialised fields: public or [SerializeField], not [NonSerialized], not readonly
-		// (plus auto-property backing fields of the stand-in's own types).
+		// Copies the serialised instance fields: public or [SerializeField], not [NonSerialized], not readonly.
 		static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
 		{
 			const BindingFlags all = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-			for (var t = src.GetType(); t != typeof(object) && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			for (var t = src.GetType(); t != typeof(object); t = t.BaseType)
 				foreach (var f in t.GetFields(all))
 					if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && Serializable(f.FieldType)
-						&& (f.IsPublic || f.IsDefined(typeof(SerializeField)) || t.Assembly == typeof(Object).Assembly && f.Name.EndsWith("k__BackingField")))
+						&& (f.IsPublic || f.IsDefined(typeof(SerializeField))))
 						f.SetValue(dst, CopyValue(f.GetValue(src), map));
 		}
 

@@ -4,20 +4,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Impulse, VelocityChange }
 
     public struct Ray
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
         public float distance;
-        public Collider collider;
     }
 
     public struct ContactPoint { public Vector3 point, normal; }
@@ -30,7 +27,6 @@ namespace UnityEngine
         public Collider collider;
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public abstract class Collider : Component
@@ -55,18 +51,19 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public float mass = 1f, drag, angularDrag = 0.05f;
-        public bool useGravity = true, isKinematic;
+        private const float AngularDrag = 0.05f;
+        public float mass = 1f;
+        public bool isKinematic;
         [NonSerialized] public Vector3 velocity, angularVelocity;
         private Vector3 accel, angularAccel;
 
         public Rigidbody() { Physics.bodies.Add(this); }
 
-        /// <summary>Force and Acceleration act over the next step; Impulse and VelocityChange at once.</summary>
+        /// <summary>Force acts over the next step; Impulse and VelocityChange at once.</summary>
         private void Add(ref Vector3 rate, ref Vector3 now, Vector3 v, ForceMode mode)
         {
-            if (mode == ForceMode.Force || mode == ForceMode.Impulse) v /= Mathf.Max(mass, 1e-6f);
-            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) rate += v;
+            if (mode != ForceMode.VelocityChange) v /= Mathf.Max(mass, 1e-6f);
+            if (mode == ForceMode.Force) rate += v;
             else now += v;
         }
 
@@ -94,9 +91,9 @@ namespace UnityEngine
         {
             if (!isKinematic)
             {
-                velocity = (velocity + (accel + (useGravity ? Physics.gravity : Vector3.zero)) * dt) * Mathf.Clamp01(1f - drag * dt);
+                velocity += accel * dt;
                 transform.position += velocity * dt;
-                var w = angularVelocity = (angularVelocity + angularAccel * dt) * Mathf.Clamp01(1f - angularDrag * dt);
+                var w = angularVelocity = (angularVelocity + angularAccel * dt) * Mathf.Clamp01(1f - AngularDrag * dt);
                 if (w.sqrMagnitude > 1e-12f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;
             }
             accel = angularAccel = Vector3.zero;
@@ -179,21 +176,15 @@ namespace UnityEngine
         internal static readonly List<Joint> joints = new List<Joint>();
         private static readonly HashSet<long> ignored = new HashSet<long>();
         private static Dictionary<long, Collider[]> contacts = new Dictionary<long, Collider[]>();
-        public static Vector3 gravity = Vector3.zero;
 
         internal static void ResetState()
         {
             colliders.Clear(); bodies.Clear(); joints.Clear(); ignored.Clear(); contacts.Clear();
-            gravity = Vector3.zero;
         }
 
         private static long Key(Collider a, Collider b) { return ((long)Math.Min(a.id, b.id) << 32) | (uint)Math.Max(a.id, b.id); }
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            if (ignore) ignored.Add(Key(collider1, collider2));
-            else ignored.Remove(Key(collider1, collider2));
-        }
+        public static void IgnoreCollision(Collider collider1, Collider collider2) { ignored.Add(Key(collider1, collider2)); }
 
         private static bool Live(Component c) { return c && c.gameObject != null && c.gameObject.activeInHierarchy; }
 
@@ -203,7 +194,7 @@ namespace UnityEngine
             return list.FindAll(c => Live(c) && !(c is Collider col && !col.enabled) && !(c is Joint j && j.broken));
         }
 
-        /// <summary>World centre, and radius (spheres) or half size (boxes, axis-aligned, scale ignored).</summary>
+        /// <summary>World centre, and radius (spheres) or half size (boxes, axis-aligned).</summary>
         private static bool Shape(Collider c, out Vector3 center, out float radius, out Vector3 half)
         {
             var s = c as SphereCollider;
@@ -329,22 +320,20 @@ namespace UnityEngine
             }
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        /// <summary>The nearest hit in front of the origin, within maxDistance, on the layers of the mask.</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
-            hitInfo = default(RaycastHit);
-            bool found = false;
+            float? nearest = null;
             foreach (var c in LiveOf(colliders))
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 float t;
-                var normal = Vector3.zero;
                 if (Shape(c, out var center, out var radius, out var half))
                 {
                     var m = ray.origin - center;
                     float bq = Vector3.Dot(m, ray.direction), cq = m.sqrMagnitude - radius * radius;
                     if (cq <= 0f || bq * bq < cq) continue;
                     t = -bq - Mathf.Sqrt(bq * bq - cq);
-                    normal = (ray.GetPoint(t) - center).normalized;
                 }
                 else
                 {
@@ -360,22 +349,18 @@ namespace UnityEngine
                             if (Mathf.Abs(os[k]) > hs[k]) far = float.NegativeInfinity;
                             continue;
                         }
-                        float t1 = (-Mathf.Sign(ds[k]) * hs[k] - os[k]) / ds[k], t2 = (Mathf.Sign(ds[k]) * hs[k] - os[k]) / ds[k];
-                        far = Mathf.Min(far, t2);
-                        if (t1 <= t) continue;
-                        t = t1;
-                        normal = new Vector3(k == 0 ? -Mathf.Sign(ds[k]) : 0f, k == 1 ? -Mathf.Sign(ds[k]) : 0f, k == 2 ? -Mathf.Sign(ds[k]) : 0f);
+                        t = Mathf.Max(t, (-Mathf.Sign(ds[k]) * hs[k] - os[k]) / ds[k]);
+                        far = Mathf.Min(far, (Mathf.Sign(ds[k]) * hs[k] - os[k]) / ds[k]);
                     }
                     if (t > far) continue;
                 }
-                if (t <= 0f || t > maxDistance || (found && t >= hitInfo.distance)) continue;
-                found = true;
-                hitInfo = new RaycastHit { point = ray.GetPoint(t), normal = normal, distance = t, collider = c };
+                if (t > 0f && t <= (nearest ?? maxDistance)) nearest = t;
             }
-            return found;
+            hitInfo = new RaycastHit { distance = nearest ?? 0f };
+            return nearest.HasValue;
         }
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
             return LiveOf(colliders).FindAll(c => (layerMask & (1 << c.gameObject.layer)) != 0
                 && (Shape(c, out var center, out var r, out var half) ? center : Clamp(position, center, half)) is Vector3 p

@@ -11,9 +11,8 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         private static readonly List<Camera> all = new List<Camera>();
-        public float fieldOfView = 60f, nearClipPlane = 0.3f;
+        public float fieldOfView = 60f;
         public bool hdr = true;
-        [NonSerialized] public int RenderCount;
 
         public Camera() { all.Add(this); }
 
@@ -38,13 +37,13 @@ namespace UnityEngine
             return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
 
-        public void Render() { RenderCount++; }
+        /// <summary>Draws nothing: there is no picture here.</summary>
+        public void Render() { }
     }
 
     public class Material : Object
     {
         public Color color = Color.white;
-        public Material() { }
         public Material(Material source) { if (source) { color = source.color; name = source.name; } }
     }
 
@@ -54,8 +53,6 @@ namespace UnityEngine
         public bool enabled = true;
         [SerializeField] private Material m_Material;
         [NonSerialized] private bool instanced;
-
-        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; instanced = false; } }
 
         public Material material
         {
@@ -76,15 +73,13 @@ namespace UnityEngine
 
         public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
 
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void Apply() { }
 
-        /// <summary>No screen to read here: fills the area with plain grey.</summary>
+        /// <summary>Nothing is drawn, so the screen is blank: the area read becomes clear (0, 0, 0, 0).</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
-            for (int y = 0; y < (int)source.height; y++)
-                for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, new Color(0.5f, 0.5f, 0.5f, 1f));
+            for (int y = Math.Max(destY, 0); y < Math.Min(destY + (int)source.height, height); y++)
+                for (int x = Math.Max(destX, 0); x < Math.Min(destX + (int)source.width, width); x++) pixels[y * width + x] = default(Color);
         }
 
         public byte[] EncodeToPNG()
@@ -136,10 +131,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
-        public Rect rect;
-        public Vector2 pivot;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
     }
 
     public class AudioClip : Object { }

@@ -18,20 +18,17 @@ namespace UnityEngine
 		public static float timeSinceLevelLoad => time - levelLoad;
 	}
 
-	// Keys pressed and released through Host.Press, Host.Release and Host.Tap.
+	// Keys held and pressed through Host.Press, Host.Release and Host.Tap.
 	public static class Input
 	{
 		public static bool GetKey(KeyCode key) => Host.held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => Host.down.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => Host.up.Contains(key);
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow, RightShift = 303, LeftShift
+		Backspace = 8, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, Q = 113, S = 115, W = 119,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow, LeftShift = 304
 	}
 
 	public static class Screen
@@ -51,7 +48,7 @@ namespace UnityEngine
 
 	public static class SleepTimeout
 	{
-		public const int NeverSleep = -1, SystemSetting = -2;
+		public const int SystemSetting = -2;
 	}
 
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, WebGLPlayer }
@@ -65,7 +62,7 @@ namespace UnityEngine
 		public static string productName => "Crossing";
 		public static string persistentDataPath => Host.DataPath;
 		public static void ExternalEval(string script) { Debug.Log("ExternalEval: " + script); }
-		public static void Quit() { Host.QuitRequested = true; }
+		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 
 	public static class QualitySettings

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Transform: hierarchy, sibling order, and world pose from positions and rotations (scale is stored only).
+// Stand-in for the engine's Transform: hierarchy, sibling order, and world pose from positions and rotations (no scale).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
-		public Vector3 localScale { get; set; } = Vector3.one;
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public Transform root => (object)parentT == null ? this : parentT.root;
@@ -76,7 +75,6 @@ namespace UnityEngine
 			t.go = go;
 			t.localPosition = localPosition;
 			t.localRotation = localRotation;
-			t.localScale = localScale;
 			t.parentT = parentT;
 			t.children = children;
 			foreach (var child in children) child.parentT = t;

@@ -10,11 +10,9 @@ namespace FullInspector
         protected virtual void Awake() { }
     }
 
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class InspectorCategoryAttribute : Attribute
     {
-        public readonly string Category;
-        public InspectorCategoryAttribute(string category) { Category = category; }
+        public InspectorCategoryAttribute(string category) { }
     }
 
     [Serializable]

@@ -9,7 +9,7 @@ namespace Backend
 	{
 		public string UserName { get; internal set; }
 		public string DisplayName { get; internal set; }
-		public int Coins { get; internal set; }
+		internal int Coins;
 		internal List<string> Inventory = new List<string>();
 	}
 

@@ -34,12 +34,12 @@ namespace Promises
 			return promise;
 		}
 
-		public void Resolve()
+		private void Resolve()
 		{
 			Settle(null);
 		}
 
-		public void Reject(Exception error)
+		private void Reject(Exception error)
 		{
 			Settle(error ?? new Exception("The promise was rejected."));
 		}

@@ -13,7 +13,6 @@ namespace Crossing.Levels.Pedestrians
 		[Header("Setup")]
 		public Transform Head;
 		public float KillVelocity = 3f;
-		public Color DialogColor = Color.white;
 
 		[Header("Debug")]
 		public bool Dead;
@@ -31,19 +30,7 @@ namespace Crossing.Levels.Pedestrians
 
 		public void Die()
 		{
-			if (Dead)
-			{
-				return;
-			}
 			Dead = true;
-
-			// Falls over, and its body is left to the physics.
-			transform.rotation = Quaternion.AngleAxis(90f, transform.right) * transform.rotation;
-			var body = GetComponent<Rigidbody>();
-			if (body)
-			{
-				body.isKinematic = false;
-			}
 		}
 
 		public void Speak(string line, float delay, bool force)
@@ -55,22 +42,7 @@ namespace Crossing.Levels.Pedestrians
 		{
 			yield return new WaitForSeconds(delay);
 
-			if (!EffectInterface.Instance)
-			{
-				yield break;
-			}
-
-			// A bubble of this pedestrian that is still up is kept, unless forced.
-			if (dialog && dialog.gameObject.activeSelf && dialog.TargetTransform == Head)
-			{
-				if (!force)
-				{
-					yield break;
-				}
-				EffectInterface.Instance.DialogPool.FastDestroy(dialog.gameObject);
-			}
-
-			dialog = EffectInterface.Instance.Dialog(Head, line, DialogColor);
+			dialog = EffectInterface.Instance.Dialog(dialog, Head, line, force);
 		}
 
 		private void OnCollisionEnter(Collision collision)

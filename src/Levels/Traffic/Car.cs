@@ -14,8 +14,6 @@ namespace Crossing.Levels.Traffic
 	{
 		[InspectorCategory("Setup")]
 		public float Health = 100f;
-		[InspectorCategory("Setup")]
-		public Color DialogColor = Color.white;
 
 		[InspectorCategory("Debug")]
 		public bool Exploding;
@@ -45,22 +43,7 @@ namespace Crossing.Levels.Traffic
 
 		public void Speak(string line, bool force = false)
 		{
-			if (!EffectInterface.Instance)
-			{
-				return;
-			}
-
-			// A bubble of this car that is still up is kept, unless forced.
-			if (dialog && dialog.gameObject.activeSelf && dialog.TargetTransform == transform)
-			{
-				if (!force)
-				{
-					return;
-				}
-				EffectInterface.Instance.DialogPool.FastDestroy(dialog.gameObject);
-			}
-
-			dialog = EffectInterface.Instance.Dialog(transform, line, DialogColor);
+			dialog = EffectInterface.Instance.Dialog(dialog, transform, line, force);
 		}
 
 		public Attachment CreateAttachment(AttachmentSlot slot, Attachment template)
@@ -79,7 +62,7 @@ namespace Crossing.Levels.Traffic
 				var joint = attachment.GetComponentInChildren<Joint>();
 				if (joint)
 				{
-					joint.connectedBody = GetComponent<Rigidbody>();
+					joint.connectedBody = Rigidbody;
 				}
 			}
 
@@ -110,7 +93,7 @@ namespace Crossing.Levels.Traffic
 
 		public void Damage(float amount)
 		{
-			if (Exploding || Exploded)
+			if (Exploded)
 			{
 				return;
 			}

@@ -19,8 +19,6 @@ namespace Crossing.Levels.Traffic
 		public string Name;
 		[InspectorCategory("Setup")]
 		public string Description;
-		[InspectorCategory("Setup")]
-		public string ExplodedReason = "exploded";
 
 		[NonSerialized]
 		public CarController CarController;
@@ -65,7 +63,7 @@ namespace Crossing.Levels.Traffic
 			// GameMenu acts on this once per run.
 			if (Exploded && GameMenu.Instance)
 			{
-				GameMenu.Instance.GameOver(ExplodedReason);
+				GameMenu.Instance.GameOver("exploded");
 			}
 		}
 

@@ -16,16 +16,12 @@ namespace Crossing.Utility.Pools
 
         public GameObject Spawn()
         {
-            while (free.Count > 0)
+            if (free.Count > 0)
             {
                 var pooled = free[free.Count - 1];
                 free.RemoveAt(free.Count - 1);
-                // Copies destroyed meanwhile are skipped.
-                if (pooled)
-                {
-                    pooled.SetActive(true);
-                    return pooled;
-                }
+                pooled.SetActive(true);
+                return pooled;
             }
             return Instantiate(Prefab, transform);
         }

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System;
 using FullInspector;
 using UnityEngine;
 
@@ -23,7 +23,7 @@ namespace cydarel.Interface
 
 		public MenuScreen CurrentScreen { get; private set; }
 
-		private readonly List<MenuScreen> screens = new List<MenuScreen>();
+		private MenuScreen[] screens;
 		private MenuScreen previousScreen;
 		private float transitionLeft;
 
@@ -35,7 +35,7 @@ namespace cydarel.Interface
 		{
 			base.Awake();
 
-			Collect(transform);
+			screens = GetComponentsInChildren<MenuScreen>(true);
 			foreach (MenuScreen screen in screens)
 			{
 				screen.Initialize(this);
@@ -69,10 +69,7 @@ namespace cydarel.Interface
 				}
 			}
 
-			if (CurrentScreen)
-			{
-				CurrentScreen.StateUpdate();
-			}
+			CurrentScreen.StateUpdate();
 		}
 
 		#endregion
@@ -81,7 +78,7 @@ namespace cydarel.Interface
 
 		public void ChangeScreen<T>(bool transition = false) where T : MenuScreen
 		{
-			MenuScreen screen = screens.Find(s => s is T);
+			MenuScreen screen = Array.Find(screens, s => s is T);
 			if (!screen)
 			{
 				Debug.LogError(name + " has no screen " + typeof(T).Name);
@@ -117,28 +114,6 @@ namespace cydarel.Interface
 			if (!transition && CurrentScreen == screen)
 			{
 				screen.StateReady();
-			}
-		}
-
-		/// <summary>
-		/// Gathers the screens under parent, inactive ones too, leaving those of nested menus out.
-		/// </summary>
-		private void Collect(Transform parent)
-		{
-			for (int i = 0; i < parent.childCount; i++)
-			{
-				Transform child = parent.GetChild(i);
-				if (child.GetComponent<Menu>())
-				{
-					continue;
-				}
-
-				MenuScreen screen = child.GetComponent<MenuScreen>();
-				if (screen)
-				{
-					screens.Add(screen);
-				}
-				Collect(child);
 			}
 		}
 

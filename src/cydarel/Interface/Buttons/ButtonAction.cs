@@ -15,14 +15,8 @@ namespace cydarel.Interface.Buttons
 		{
 			base.Awake();
 
-			if (!Button)
-			{
-				Button = GetComponent<Button>();
-			}
-			if (Button)
-			{
-				Button.onClick.AddListener(OnClick);
-			}
+			Button = GetComponent<Button>();
+			Button.onClick.AddListener(OnClick);
 		}
 
 		protected abstract void OnClick();
