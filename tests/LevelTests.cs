@@ -280,7 +280,7 @@ namespace Crossing.Tests
             var unseen = Object.Instantiate(seen, at + new Vector3(1000, 0, 0), Quaternion.identity);
             seen.Speed = unseen.Speed = 0;
             Host.Run(0.5f);
-            seen.transform.position = at + new Vector3(-1000, 0, 0);
+            seen.transform.position = at + new Vector3(0, 0, -500);
             Host.Run(9.5f);
             Assert.True(seen);
             Host.Run(1f);

@@ -200,6 +200,7 @@ public class PropTests : GameTest
         Host.Press(KeyCode.W);
         Host.Run(1.5f);
         Assert.True(hit.GetComponent<Rigidbody>().velocity.z > 0.1f);
+        Assert.True(hit.GetComponent<Rigidbody>().velocity.y > 0.1f);
         Assert.Equal(Vector3.zero, other.GetComponent<Rigidbody>().velocity);
     }
 

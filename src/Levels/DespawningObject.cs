@@ -42,7 +42,7 @@ namespace Crossing.Levels
         private void Update()
         {            
             Vector3 pos = Camera.main.WorldToViewportPoint(transform.position);
-            Visible = pos.x > -HorizontalMargin && pos.x < 1f + HorizontalMargin && pos.y > -VerticalMargin && pos.y < 1f + VerticalMargin;
+            Visible = pos.z > 0f && pos.x > -HorizontalMargin && pos.x < 1f + HorizontalMargin && pos.y > -VerticalMargin && pos.y < 1f + VerticalMargin;
 
             if (Visible)
             {

@@ -25,9 +25,9 @@ namespace Crossing.Levels.Props
 			// Passes only when the collider's own layer bit is set in the mask.
 			if ((TriggerLayers & (1 << collider.gameObject.layer)) == 1 << collider.gameObject.layer)
 			{
-				// Lifts the body slightly with upward modifier -5, radius 10, pushed away from
+				// Lifts the body slightly with upward modifier 5, radius 10, pushed away from
 				// whatever entered.
-				rigidbody.AddExplosionForce(Force, collider.transform.position, 10f, -5f);
+				rigidbody.AddExplosionForce(Force, collider.transform.position, 10f, 5f);
 			}
 		}
 	}
