@@ -40,14 +40,21 @@ namespace Crossing.Tests
         }
 
         /// <summary>
-        /// Loads the level with the first car through the intro, as Play does, and waits for the
-        /// game screen.
+        /// Loads the level with the first car into the intro, as Play does.
         /// </summary>
-        protected static void StartRun()
+        protected static void LoadIntro()
         {
             LevelConfigurator.Instance.Level = LevelParent.Instance.Levels[0];
             LevelConfigurator.Instance.PlayerCar = PartRepository.Instance.PlayerCars[0];
             Menu.Loading<IntroScreen>(GameScenes.CityScene);
+        }
+
+        /// <summary>
+        /// Loads the level through the intro and waits for the game screen.
+        /// </summary>
+        protected static void StartRun()
+        {
+            LoadIntro();
             Host.Frame();
             CrossingCamera.Instance.FinishIntro();
             Host.Run(0.5f);

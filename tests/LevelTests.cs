@@ -228,16 +228,19 @@ namespace Crossing.Tests
         [Fact]
         public void TimedGoalsSetTheLevelTimerThatEndsTheRun()
         {
-            StartRun();
-            Timed(true);
+            LoadIntro();
             Host.Frame();
+            // Set during the intro: the time counts from the start of play.
+            Timed(true);
+            Host.Run(1.5f);
+            CrossingCamera.Instance.FinishIntro();
+            Host.Run(1.9f);
+            Assert.IsType<GameScreen>(Menu.CurrentScreen);
             Timed(false);
             Host.Run(3f);
             Assert.IsType<GameScreen>(Menu.CurrentScreen);
             Timed(true);
-            Host.Run(1.9f);
-            Assert.IsType<GameScreen>(Menu.CurrentScreen);
-            Host.Run(0.3f);
+            Host.Run(2.2f);
             Assert.IsType<ShareScreen>(Menu.CurrentScreen);
             Assert.Contains("GoogleAnalytics: event game/game over/time/-1", Host.Logs);
         }
@@ -251,6 +254,9 @@ namespace Crossing.Tests
             Assert.IsType<GameScreen>(Menu.CurrentScreen);
             Go(150);
             Assert.IsType<ShareScreen>(Menu.CurrentScreen);
+            Host.Press(KeyCode.W);
+            Host.Frame();
+            Assert.Equal(0f, PlayerCar.Instance.CarController.throttle);
             Assert.Contains("GoogleAnalytics: event game/game over/finish/-1", Host.Logs);
         }
 

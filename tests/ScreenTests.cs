@@ -37,13 +37,6 @@ namespace Crossing.Tests
 
         static string[] Bubbles() => EffectInterface.Instance.DialogPool.GetComponentsInChildren<DialogEffect>().Select(d => d.GetComponentInChildren<Text>().text).ToArray();
 
-        static void LoadIntro()
-        {
-            LevelConfigurator.Instance.Level = LevelParent.Instance.Levels[0];
-            LevelConfigurator.Instance.PlayerCar = PartRepository.Instance.PlayerCars[0];
-            Menu.Loading<IntroScreen>(GameScenes.CityScene);
-        }
-
         // Score events photographed, then the run ends on the share screen.
         static ScorePhoto[] EndRunWithPhotos(params string[] texts)
         {
@@ -93,7 +86,9 @@ namespace Crossing.Tests
             brake.OnPointerEnter(null);
             brake.OnPointerDown(null);
             Assert.True(ControlButton.Brake);
-            Settings.Values.InputType = InputType.Mouse;
+            // A first start on a phone, with no settings file, takes touch.
+            Host.Platform = RuntimePlatform.Android;
+            Settings.Load();
             Tap(KeyCode.Escape);
             Host.Click(Screen<PauseScreen>().RetryButton);
             Host.Frame();

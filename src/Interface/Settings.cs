@@ -55,7 +55,7 @@ namespace Crossing.Interface
 	[Serializable]
 	public class SettingsValues
 	{
-		public InputType InputType = InputType.Keyboard;
+		public InputType InputType = Application.isMobilePlatform ? InputType.Touch : InputType.Keyboard;
 		public bool Everyplay;
 		public int ShadowQuality = QualitySettings.GetQualityLevel();
 		public bool Antialiasing = true;

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Crossing.Levels
 {
     /// <summary>
-    /// Counts TimeLeft down while Enabled; at zero the run is over for Reason.
+    /// Counts TimeLeft down while Enabled and the level is in play; at zero the run is over for Reason.
     /// </summary>
     public class LevelTimer : BaseBehavior
     {
@@ -33,7 +33,7 @@ namespace Crossing.Levels
 
         private void Update()
         {
-            if (!Enabled)
+            if (!Enabled || StateManager.Instance.State != State.Level)
             {
                 return;
             }

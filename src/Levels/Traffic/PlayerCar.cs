@@ -8,7 +8,7 @@ using Vehicles;
 namespace Crossing.Levels.Traffic
 {
 	/// <summary>
-	/// The player's car: drives from the keys and the touch controls while the level runs, fires its
+	/// The player's car: drives from the keys and the touch controls while the game screen is up, fires its
 	/// abilities, and ends the run once it has exploded.
 	/// </summary>
 	public class PlayerCar : Car
@@ -39,8 +39,8 @@ namespace Crossing.Levels.Traffic
 
 		private void Update()
 		{
-			// No input outside the level state or once exploded.
-			bool drive = !Exploded && StateManager.Instance && StateManager.Instance.State == State.Level;
+			// No input outside the game screen or once exploded.
+			bool drive = !Exploded && GameMenu.Instance && GameMenu.Instance.CurrentScreen is GameScreen;
 
 			bool gas = drive && (Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.UpArrow) || ControlButton.Gas);
 			bool brake = drive && (Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow) || ControlButton.Brake);
