@@ -45,12 +45,15 @@ namespace Crossing.Tests
 
         private static CameraIntro LoadCity(Action<CameraIntro> setUp = null)
         {
+            Host.RegisterScene(GameScenes.CityScene, () =>
+            {
+                GameScenes.BuildCity();
+                setUp?.Invoke(Find<CameraIntro>());
+            });
             LevelConfigurator.Instance.Level = LevelParent.Instance.Levels[0];
             Menu.Loading<IntroScreen>(GameScenes.CityScene);
-            var intro = Find<CameraIntro>();
-            setUp?.Invoke(intro);
             Host.Frame();
-            return intro;
+            return Find<CameraIntro>();
         }
 
         [Fact]

@@ -264,6 +264,7 @@ namespace Crossing.Tests
         public void ExplodedCarEndsTheRunOnceFromTheGameScreenOnly()
         {
             LoadIntro();
+            Host.Frame();
             LevelScore.Instance.AddTemp(new ScoreEvent(Vector3.zero, 10, "Boom"));
             Host.Run(0.5f);
             PlayerCar.Instance.Damage(1000);

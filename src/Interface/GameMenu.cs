@@ -1,3 +1,4 @@
+using System;
 using Crossing.Levels;
 using cydarel.Interface;
 
@@ -18,17 +19,27 @@ namespace Crossing.Interface
 		}
 
 		/// <summary>
-		/// Unloads the loaded level, loads scene unless it is empty, then changes to T.
+		/// The current screen leaves while its level is still loaded; then unloads the level, loads
+		/// scene unless it is empty, and changes to T once it has loaded.
 		/// </summary>
 		public void Loading<T>(string scene) where T : MenuScreen
 		{
+			ExitScreen();
 			LevelParent.Instance.Unload();
-			if (!string.IsNullOrEmpty(scene))
+			if (string.IsNullOrEmpty(scene))
 			{
-				LevelParent.Instance.Load(scene);
+				ChangeScreen<T>(true);
+				return;
 			}
 
-			ChangeScreen<T>(true);
+			Action<Level> loaded = null;
+			loaded = level =>
+			{
+				LevelParent.Instance.OnLoadLevel.RemoveListener(loaded);
+				ChangeScreen<T>(true);
+			};
+			LevelParent.Instance.OnLoadLevel.AddListener(loaded);
+			LevelParent.Instance.Load(scene);
 		}
 
 		/// <summary>

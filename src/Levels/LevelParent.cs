@@ -6,7 +6,8 @@ using UnityEngine.SceneManagement;
 namespace Crossing.Levels
 {
     /// <summary>
-    /// Loads one level scene at a time next to the menu scene and reports loads and unloads.
+    /// Loads one level scene at a time next to the menu scene and reports loads and unloads; a
+    /// scene loads in the next frame.
     /// </summary>
     public class LevelParent : BaseBehavior
     {
@@ -27,6 +28,12 @@ namespace Crossing.Levels
         {
             base.Awake();
             Instance = this;
+            SceneManager.sceneLoaded += OnSceneLoaded;
+        }
+
+        private void OnDestroy()
+        {
+            SceneManager.sceneLoaded -= OnSceneLoaded;
         }
 
         public void Load(string sceneName)
@@ -35,9 +42,15 @@ namespace Crossing.Levels
 
             SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
             loadedScene = sceneName;
-            LoadedLevel = FindObjectOfType<Level>();
+        }
 
-            OnLoadLevel.Invoke(LoadedLevel);
+        private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            if (scene.name == loadedScene)
+            {
+                LoadedLevel = FindObjectOfType<Level>();
+                OnLoadLevel.Invoke(LoadedLevel);
+            }
         }
 
         public void Unload()

@@ -36,11 +36,19 @@ namespace Crossing.Levels
 
             Camera photoCamera = cameraObject.AddComponent<Camera>();
             photoCamera.enabled = false;
+            RenderTexture renderTexture = new RenderTexture(Width, Height, 24);
+            photoCamera.targetTexture = renderTexture;
             photoCamera.Render();
 
+            // ReadPixels reads the active render texture.
+            RenderTexture active = RenderTexture.active;
+            RenderTexture.active = renderTexture;
             scoreEvent.Screenshot = new Texture2D(Width, Height);
             scoreEvent.Screenshot.ReadPixels(new Rect(0, 0, Width, Height), 0, 0);
             scoreEvent.Screenshot.Apply();
+            RenderTexture.active = active;
+            photoCamera.targetTexture = null;
+            Destroy(renderTexture);
         }
 
         public void ClearCameras()

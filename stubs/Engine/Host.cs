@@ -17,9 +17,10 @@ namespace UnityEngine
 		internal static readonly List<(Object obj, float due)> Doomed = new List<(Object, float)>();
 		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		internal static HashSet<KeyCode> down = new HashSet<KeyCode>();
-		internal static Slot Default, Kept, Building;
+		internal static Slot Default, Kept;
 		static readonly List<Slot> loaded = new List<Slot>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+		static readonly List<string> toLoad = new List<string>();
 		static readonly List<Component> pending = new List<Component>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
@@ -33,7 +34,7 @@ namespace UnityEngine
 		public static bool IsEditor { get; set; }
 		public static List<string> Logs { get; } = new List<string>();
 		internal static string DataPath { get; private set; }
-		internal static Slot NewRootSlot => Building ?? (loaded.Count > 0 ? loaded[loaded.Count - 1] : Default);
+		internal static Slot NewRootSlot => loaded.Count > 0 ? loaded[loaded.Count - 1] : Default;
 
 		static Host()
 		{
@@ -51,11 +52,11 @@ namespace UnityEngine
 		{
 			for (int pass = 0; pass < 3 && Objects.Count > 0; pass++)
 				foreach (var go in Objects.ToArray()) if ((object)go.transform.parentT == null) DestroyNow(go);
-			Objects.Clear(); Doomed.Clear(); pending.Clear(); coroutines.Clear(); loaded.Clear(); scenes.Clear();
+			Objects.Clear(); Doomed.Clear(); pending.Clear(); coroutines.Clear(); loaded.Clear(); scenes.Clear(); toLoad.Clear();
 			held.Clear(); down.Clear(); pressed.Clear(); Logs.Clear();
 			depth = Time.frameCount = 0;
 			fixedTime = Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.levelLoad = 0;
-			(Default, Kept, Building) = (new Slot(), new Slot { name = "DontDestroyOnLoad" }, null);
+			(Default, Kept) = (new Slot(), new Slot { name = "DontDestroyOnLoad" });
 			Time.timeScale = 1;
 			Time.fixedDeltaTime = 0.02f;
 			Screen.SetResolution(1280, 720, false);
@@ -94,17 +95,24 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
-		internal static void LoadScene(string name, bool single)
+		// Queues the scene: it is built at the start of the next frame.
+		internal static void LoadScene(string name)
 		{
-			if (!scenes.TryGetValue(name, out var build)) throw new ArgumentException("No scene registered as '" + name + "'.", nameof(name));
-			if (single) foreach (var s in loaded.ToArray()) UnloadScene(s.name);
-			var scene = new Slot { name = name };
-			loaded.Add(scene);
-			Time.levelLoad = Time.time;
-			var outer = Building;
-			Building = scene;
-			try { Build(build); }
-			finally { Building = outer; }
+			if (!scenes.ContainsKey(name)) throw new ArgumentException("No scene registered as '" + name + "'.", nameof(name));
+			toLoad.Add(name);
+		}
+
+		static void BuildScenes()
+		{
+			var names = toLoad.ToArray();
+			toLoad.Clear();
+			foreach (var name in names)
+			{
+				loaded.Add(new Slot { name = name });
+				Time.levelLoad = Time.time;
+				Build(scenes[name]);
+				SceneManagement.SceneManager.Loaded(name);
+			}
 		}
 
 		internal static bool UnloadScene(string name)
@@ -116,7 +124,7 @@ namespace UnityEngine
 			return gone.Count > 0;
 		}
 
-		// One frame: keys, time, Start, fixed steps (FixedUpdate, physics), Update, coroutines, LateUpdate,
+		// One frame: keys, time, the scenes loaded in the last frame, Start, fixed steps (FixedUpdate, physics), Update, coroutines, LateUpdate,
 		// end-of-frame coroutines, then the deferred Destroy calls that are due.
 		public static void Frame(float dt = 1 / 60f)
 		{
@@ -126,6 +134,7 @@ namespace UnityEngine
 			Time.unscaledTime += Time.unscaledDeltaTime = dt;
 			float delta = Time.deltaTime = dt * Time.timeScale;
 			Time.time += delta;
+			BuildScenes();
 
 			foreach (var b in Behaviours())
 				if (b && !b.started && b.awoken && b.enabled && b.go.activeInHierarchy)

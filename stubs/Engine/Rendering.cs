@@ -13,6 +13,7 @@ namespace UnityEngine
         private static readonly List<Camera> all = new List<Camera>();
         public float fieldOfView = 60f;
         public bool hdr = true;
+        public RenderTexture targetTexture;
 
         public Camera() { all.Add(this); }
 
@@ -65,6 +66,13 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer { }
 
     /// <summary>Pixels in memory, row 0 at the bottom; EncodeToPNG writes a real 8-bit RGBA PNG.</summary>
+    /// <summary>A texture a camera draws into; ReadPixels reads the active one.</summary>
+    public class RenderTexture : Object
+    {
+        public static RenderTexture active;
+        public RenderTexture(int width, int height, int depth) { }
+    }
+
     public class Texture2D : Object
     {
         private readonly Color[] pixels;
@@ -75,7 +83,7 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        /// <summary>Nothing is drawn, so the screen is blank: the area read becomes clear (0, 0, 0, 0).</summary>
+        /// <summary>Nothing is drawn, so the screen and every render texture are blank: the area read becomes clear (0, 0, 0, 0).</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
             for (int y = Math.Max(destY, 0); y < Math.Min(destY + (int)source.height, height); y++)

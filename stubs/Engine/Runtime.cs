@@ -113,13 +113,23 @@ namespace UnityEngine.Serialization
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Additive }
+
+	public struct Scene
+	{
+		public string name { get; internal set; }
+	}
 
 	// Loads the scenes registered with Host.RegisterScene.
 	public static class SceneManager
 	{
-		// Single unloads every loaded scene first (not the default scene); unknown names throw ArgumentException.
-		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Host.LoadScene(sceneName, mode == LoadSceneMode.Single); }
+		// Raised once a scene has loaded: after the Awake of its objects, before their Start.
+		public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+		internal static void Loaded(string sceneName) { sceneLoaded?.Invoke(new Scene { name = sceneName }, LoadSceneMode.Additive); }
+
+		// The scene loads beside the others in the next frame; unknown names throw ArgumentException.
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { Host.LoadScene(sceneName); }
 
 		// Destroys the scene's root objects at once; false when no scene of that name is loaded.
 		public static bool UnloadScene(string sceneName) => Host.UnloadScene(sceneName);

@@ -96,15 +96,23 @@ namespace cydarel.Interface
 			}
 		}
 
-		private void ChangeScreen(MenuScreen screen, bool transition)
+		/// <summary>
+		/// The current screen leaves; none is shown until the next change.
+		/// </summary>
+		public void ExitScreen()
 		{
 			if (CurrentScreen)
 			{
 				CurrentScreen.InTransition = false;
 				CurrentScreen.StateExit();
+				previousScreen = CurrentScreen;
+				CurrentScreen = null;
 			}
+		}
 
-			previousScreen = CurrentScreen;
+		private void ChangeScreen(MenuScreen screen, bool transition)
+		{
+			ExitScreen();
 			CurrentScreen = screen;
 			screen.InTransition = transition;
 			transitionLeft = TransitionTime;
