@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Crossing.Cameras;
 using Crossing.Interface;
 using Crossing.Levels;
@@ -13,16 +14,23 @@ using Xunit;
 namespace Crossing.Tests
 {
     /// <summary>
-    /// Each test starts on a fresh engine stand-in, with the menu built as the example builds it.
+    /// Each test starts on a fresh engine stand-in, with a data folder of its own and the menu built
+    /// as the example builds it.
     /// </summary>
-    public abstract class GameTest
+    public abstract class GameTest : IDisposable
     {
         protected GameTest()
         {
             Host.Reset();
+            Host.DataPath = Directory.CreateTempSubdirectory("crossing-").FullName;
             Settings.Load();
             GameScenes.Start();
             Host.Frame();
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Host.DataPath, true);
         }
 
         protected static GameMenu Menu

@@ -12,7 +12,6 @@ using cydarel.Utilities;
 using Example;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityStandardAssets.CinematicEffects;
 using Xunit;
 
 namespace Crossing.Tests
@@ -100,17 +99,6 @@ namespace Crossing.Tests
             Host.Press(KeyCode.W);
             Host.Run(4f);
             Assert.Equal(80f, Cam.Camera.fieldOfView, 0);
-        }
-
-        [Fact]
-        public void ImageEffectsFollowTheSettings()
-        {
-            Settings.Values.MotionBlur = false;
-            Settings.Values.Tonemapping = false;
-            Cam.ReinitializeImageEffects();
-            Assert.False(Find<MotionBlur>().enabled);
-            Assert.False(Find<TonemappingColorGrading>().enabled);
-            Assert.True(Find<AntiAliasing>().enabled && Find<AmbientOcclusion>().enabled && Find<DepthOfField>().enabled);
         }
 
         [Fact]

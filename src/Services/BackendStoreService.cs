@@ -4,7 +4,9 @@ using Promises;
 
 namespace Crossing.Services
 {
-	/// <summary>The store backed by the game's backend; active once the main service has signed in.</summary>
+	/// <summary>
+	/// The store backed by the game's backend; active once the main service has signed in.
+	/// </summary>
 	public class BackendStoreService : IStoreService
 	{
 		private readonly MainService mainService;

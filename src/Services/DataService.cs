@@ -3,7 +3,9 @@ using Promises;
 
 namespace Crossing.Services
 {
-	/// <summary>Reads the player's inventory and the message of the day from the backend.</summary>
+	/// <summary>
+	/// Reads the player's inventory and the message of the day from the backend.
+	/// </summary>
 	public class DataService
 	{
 		public string MessageOfTheDay { get; private set; }

@@ -3,7 +3,9 @@ using Promises;
 
 namespace Crossing.Services
 {
-	/// <summary>Signs in to the backend and keeps the account's user name and display name.</summary>
+	/// <summary>
+	/// Signs in to the backend and keeps the account's user name and display name.
+	/// </summary>
 	public class MainService
 	{
 		public string Username { get; private set; }

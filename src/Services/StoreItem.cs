@@ -1,6 +1,8 @@
 namespace Crossing.Services
 {
-	/// <summary>An item of the store's catalogue, priced in coins.</summary>
+	/// <summary>
+	/// An item of the store's catalogue, priced in coins.
+	/// </summary>
 	public class StoreItem
 	{
 		public string ID;

@@ -33,18 +33,13 @@ namespace UnityEngine
 		public static RuntimePlatform Platform { get; set; }
 		public static bool IsEditor { get; set; }
 		public static List<string> Logs { get; } = new List<string>();
-		internal static string DataPath { get; private set; }
+		// The persistent data folder: the product's folder in the user's local application data; tests set one of their own.
+		public static string DataPath { get; set; }
 		internal static Slot NewRootSlot => loaded.Count > 0 ? loaded[loaded.Count - 1] : Default;
 
 		static Host()
 		{
 			Reset();
-			AppDomain.CurrentDomain.ProcessExit += (sender, e) => DeleteDataPath();
-		}
-
-		static void DeleteDataPath()
-		{
-			try { if (DataPath != null) Directory.Delete(DataPath, true); } catch (Exception) { }
 		}
 
 		// Destroys everything (running OnDestroy) and puts every setting back to its start.
@@ -65,14 +60,11 @@ namespace UnityEngine
 			Random.rng = new System.Random(1);
 			Platform = RuntimePlatform.LinuxPlayer;
 			IsEditor = false;
-			DeleteDataPath();
-			DataPath = Path.Combine(Path.GetTempPath(), "crossing-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(DataPath);
+			DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Application.productName);
 			Prefabs = new GameObject("Prefabs") { active = false, slot = Kept }.transform;
 			Physics.ResetState();
 			Camera.ResetState();
 			Backend.GameBackend.Reset();
-			GoogleAnalytics.Client.Reset();
 		}
 
 		// Runs build; the Awake of what it adds waits until it returns, then runs in creation order.
@@ -140,7 +132,7 @@ namespace UnityEngine
 				if (b && !b.started && b.awoken && b.enabled && b.go.activeInHierarchy)
 				{
 					b.started = true;
-					if (Call(Find(b.GetType(), "Start"), b) is IEnumerator routine && b is MonoBehaviour mb) mb.StartCoroutine(routine);
+					Call(Find(b.GetType(), "Start"), b);
 				}
 
 			fixedTime += delta;
@@ -268,7 +260,6 @@ namespace UnityEngine
 			co.wait = co.routine.Current;
 			co.frame = Time.frameCount;
 			if (co.wait is WaitForSeconds w) co.until = Time.time + w.seconds;
-			else if (co.wait is IEnumerator nested) co.wait = co.owner.StartCoroutine(nested);
 		}
 
 		// Steps the coroutines waiting for this point of the frame (endOfFrame: WaitForEndOfFrame; else the rest).
@@ -279,8 +270,7 @@ namespace UnityEngine
 				if (!co.owner || !co.owner.go.activeInHierarchy) co.done = true;
 				if (co.done) continue;
 				bool eof = co.wait is WaitForEndOfFrame;
-				if (endOfFrame ? eof : !eof && co.frame < Time.frameCount && (co.wait is WaitForSeconds
-					? Time.time >= co.until - 1e-5f : !(co.wait is Coroutine inner) || inner.done))
+				if (endOfFrame ? eof : !eof && co.frame < Time.frameCount && (!(co.wait is WaitForSeconds) || Time.time >= co.until - 1e-5f))
 					Step(co);
 			}
 			coroutines.RemoveAll(co => co.done);

@@ -28,12 +28,6 @@ namespace UnityEngine
 
 		public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
 
-		public static void DontDestroyOnLoad(Object target)
-		{
-			var go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go) go.transform.root.gameObject.slot = Host.Kept;
-		}
-
 		public static T FindObjectOfType<T>() where T : Object
 		{
 			var all = FindObjectsOfType<T>();

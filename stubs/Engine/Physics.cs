@@ -33,7 +33,7 @@ namespace UnityEngine
     {
         private static int ids;
         [NonSerialized] internal readonly int id = ++ids;
-        public bool enabled = true, isTrigger;
+        public bool isTrigger;
         protected Collider() { Physics.colliders.Add(this); }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
     }
@@ -53,7 +53,6 @@ namespace UnityEngine
     {
         private const float AngularDrag = 0.05f;
         public float mass = 1f;
-        public bool isKinematic;
         [NonSerialized] public Vector3 velocity, angularVelocity;
         private Vector3 accel, angularAccel;
 
@@ -89,13 +88,10 @@ namespace UnityEngine
 
         internal void Integrate(float dt)
         {
-            if (!isKinematic)
-            {
-                velocity += accel * dt;
-                transform.position += velocity * dt;
-                var w = angularVelocity = (angularVelocity + angularAccel * dt) * Mathf.Clamp01(1f - AngularDrag * dt);
-                if (w.sqrMagnitude > 1e-12f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;
-            }
+            velocity += accel * dt;
+            transform.position += velocity * dt;
+            var w = angularVelocity = (angularVelocity + angularAccel * dt) * Mathf.Clamp01(1f - AngularDrag * dt);
+            if (w.sqrMagnitude > 1e-12f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;
             accel = angularAccel = Vector3.zero;
         }
     }
@@ -163,8 +159,8 @@ namespace UnityEngine
             var dir = offset / distance;
             float speed = Vector3.Dot(b.velocity - (other ? other.velocity : Vector3.zero), dir);
             var impulse = dir * -(spring * (distance - maxDistance) + damper * speed) * dt;
-            if (!b.isKinematic) b.velocity += impulse / Mathf.Max(b.mass, 1e-6f);
-            if (other && !other.isKinematic) other.velocity -= impulse / Mathf.Max(other.mass, 1e-6f);
+            b.velocity += impulse / Mathf.Max(b.mass, 1e-6f);
+            if (other) other.velocity -= impulse / Mathf.Max(other.mass, 1e-6f);
         }
     }
 
@@ -191,7 +187,7 @@ namespace UnityEngine
         private static List<T> LiveOf<T>(List<T> list) where T : Component
         {
             list.RemoveAll(c => !c);
-            return list.FindAll(c => Live(c) && !(c is Collider col && !col.enabled) && !(c is Joint j && j.broken));
+            return list.FindAll(c => Live(c) && !(c is Joint j && j.broken));
         }
 
         /// <summary>World centre, and radius (spheres) or half size (boxes, axis-aligned).</summary>
@@ -280,7 +276,7 @@ namespace UnityEngine
                         Send(b, entered ? "OnTriggerEnter" : "OnTriggerStay", a);
                         continue;
                     }
-                    bool dynA = ba && !ba.isKinematic, dynB = bb && !bb.isKinematic;
+                    bool dynA = ba, dynB = bb;
                     if (!dynA && !dynB) continue;
                     Collision forA = Seen(b, ba, bb, point, -normal), forB = Seen(a, bb, ba, point, normal);
                     if (entered)

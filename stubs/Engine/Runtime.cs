@@ -60,7 +60,7 @@ namespace UnityEngine
 		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static bool isEditor => Host.IsEditor;
 		public static string productName => "Crossing";
-		public static string persistentDataPath => Host.DataPath;
+		public static string persistentDataPath { get { System.IO.Directory.CreateDirectory(Host.DataPath); return Host.DataPath; } }
 		public static void ExternalEval(string script) { Debug.Log("ExternalEval: " + script); }
 		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
@@ -78,7 +78,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Write("Warning: " + message); }
 		public static void LogError(object message) { Write("Error: " + message); }
 
 		public static void LogException(Exception exception)

@@ -27,7 +27,7 @@ namespace Vehicles
         private void FixedUpdate()
         {
             var rb = Body;
-            if (!rb || rb.isKinematic) return;
+            if (!rb) return;
             float dt = Time.fixedDeltaTime;
             var forward = transform.forward;
             float along = Vector3.Dot(rb.velocity, forward);

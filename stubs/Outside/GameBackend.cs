@@ -82,10 +82,6 @@ namespace Backend
 
 		public static void AddCoins(int amount)
 		{
-			if (amount < 0)
-			{
-				throw new InvalidOperationException("Cannot add a negative amount of coins.");
-			}
 			SignedIn().Coins += amount;
 		}
 

@@ -1,14 +1,11 @@
 // Stand-ins for the analytics, sharing and recording plug-ins: they log, and there is no network, share sheet or recorder here.
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleAnalytics
 {
-    /// <summary>Keeps each hit in Hits and logs it.</summary>
+    /// <summary>Logs each hit.</summary>
     public static class Client
     {
-        public static List<string> Hits = new List<string>();
-
         public static void SendScreenHit(string screenName) { Hit("screen " + screenName); }
 
         public static void SendEventHit(string category, string action, string label, long value, bool nonInteraction)
@@ -18,11 +15,8 @@ namespace GoogleAnalytics
 
         private static void Hit(string hit)
         {
-            Hits.Add(hit);
             Debug.Log("GoogleAnalytics: " + hit);
         }
-
-        internal static void Reset() { Hits.Clear(); }
     }
 }
 

@@ -1,6 +1,5 @@
 // Stand-in for the promise library that the game's services use: a small synchronous promise.
 using System;
-using System.Collections.Generic;
 
 namespace Promises
 {
@@ -14,81 +13,43 @@ namespace Promises
 		IPromise Finally(Action onComplete);
 	}
 
+	/// <summary>Settled when made: every call here answers at once.</summary>
 	public class Promise : IPromise
 	{
-		private bool settled;
-		private Exception error;
-		private List<Action> handlers = new List<Action>();
+		private readonly Exception error;
+
+		private Promise(Exception error)
+		{
+			this.error = error;
+		}
 
 		public static IPromise Resolved()
 		{
-			Promise promise = new Promise();
-			promise.Resolve();
-			return promise;
+			return new Promise(null);
 		}
 
 		public static IPromise Rejected(Exception error)
 		{
-			Promise promise = new Promise();
-			promise.Reject(error);
-			return promise;
-		}
-
-		private void Resolve()
-		{
-			Settle(null);
-		}
-
-		private void Reject(Exception error)
-		{
-			Settle(error ?? new Exception("The promise was rejected."));
+			return new Promise(error ?? new Exception("The promise was rejected."));
 		}
 
 		public IPromise Then(Action onResolved)
 		{
-			return Chain(next => Run(next, error == null ? onResolved : null, error));
+			return Run(error == null ? onResolved : null, error);
 		}
 
 		public IPromise Catch(Action<Exception> onRejected)
 		{
-			return Chain(next => Run(next, error == null ? null : () => onRejected(error), null));
+			return Run(error == null ? null : () => onRejected(error), null);
 		}
 
 		public IPromise Finally(Action onComplete)
 		{
-			return Chain(next => Run(next, onComplete, error));
+			return Run(onComplete, error);
 		}
 
-		private void Settle(Exception outcome)
-		{
-			if (settled)
-			{
-				throw new InvalidOperationException("The promise has already settled.");
-			}
-			settled = true;
-			error = outcome;
-			List<Action> pending = handlers;
-			handlers = null;
-			pending.ForEach(handler => handler());
-		}
-
-		// Returns a promise that step settles once this one has settled.
-		private IPromise Chain(Action<Promise> step)
-		{
-			Promise next = new Promise();
-			if (settled)
-			{
-				step(next);
-			}
-			else
-			{
-				handlers.Add(() => step(next));
-			}
-			return next;
-		}
-
-		// Runs the handler (if any), then rejects next with its exception or passOn, else resolves it.
-		private static void Run(Promise next, Action handler, Exception passOn)
+		// Runs the handler (if any); the promise returned rejects with its exception or passOn, else resolves.
+		private static IPromise Run(Action handler, Exception passOn)
 		{
 			try
 			{
@@ -99,17 +60,9 @@ namespace Promises
 			}
 			catch (Exception e)
 			{
-				next.Reject(e);
-				return;
+				return Rejected(e);
 			}
-			if (passOn != null)
-			{
-				next.Reject(passOn);
-			}
-			else
-			{
-				next.Resolve();
-			}
+			return passOn != null ? Rejected(passOn) : Resolved();
 		}
 	}
 }

@@ -16,11 +16,6 @@ namespace cydarel.Utilities
 			listeners.Add(listener);
 		}
 
-		public void RemoveListener(Action listener)
-		{
-			listeners.Remove(listener);
-		}
-
 		public void Invoke()
 		{
 			foreach (Action listener in listeners.ToArray())
