@@ -8,7 +8,6 @@ using Crossing.Interface.Social;
 using Crossing.Levels;
 using Crossing.Levels.Dialogs;
 using Crossing.Levels.Replays;
-using Crossing.Levels.Setup;
 using Crossing.Levels.Traffic;
 using Example;
 using Newtonsoft.Json;
