@@ -196,7 +196,8 @@ namespace Example
             chooseHat.BuyingButtonSetup = Setup("BUYING", Color.white);
             chooseHat.NotEnoughCoinsButtonSetup = Setup("NOT ENOUGH COINS", Color.red);
 
-            AddScreen<IntroScreen>(menu).DispatcherLineText = Label("DispatcherLine", menu.transform);
+            var intro = AddScreen<IntroScreen>(menu);
+            intro.DispatcherLineText = Label("DispatcherLine", intro.transform);
             var game = AddScreen<GameScreen>(menu);
             foreach (ControlButton.ControlType control in System.Enum.GetValues(typeof(ControlButton.ControlType)))
             {

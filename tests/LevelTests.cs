@@ -318,12 +318,16 @@ namespace Crossing.Tests
             var hat = PartRepository.Instance.CarAttachments[0];
             configurator.Attachments[AttachmentSlot.Hat] = hat;
             Tap(KeyCode.Return);
-            Assert.Equal(Find<Dispatcher>().IntroTexts[0].Text, ((IntroScreen)Menu.CurrentScreen).DispatcherLineText.text);
+            var line = ((IntroScreen)Menu.CurrentScreen).DispatcherLineText;
+            Assert.Equal(Find<Dispatcher>().IntroTexts[0].Text, line.text);
             Assert.Same(configurator.Level, LevelParent.Instance.LoadedLevel.Info.Instance);
             Assert.Equal("Van", PlayerCar.Instance.Name);
             var worn = PlayerCar.Instance.Attachments[AttachmentSlot.Hat];
             Assert.Equal(hat.StoreItemId, worn.StoreItemId);
             Assert.Equal("HatPosition", worn.transform.parent.name);
+            Tap(KeyCode.Return);
+            Assert.IsType<GameScreen>(Menu.CurrentScreen);
+            Assert.False(line.gameObject.activeInHierarchy);
 
             configurator.Clear();
             Menu.Loading<IntroScreen>(CityScene);

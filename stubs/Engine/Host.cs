@@ -60,7 +60,7 @@ namespace UnityEngine
 			Random.rng = new System.Random(1);
 			Platform = RuntimePlatform.LinuxPlayer;
 			IsEditor = false;
-			DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Application.productName);
+			DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), Application.productName);
 			Prefabs = new GameObject("Prefabs") { active = false, slot = Kept }.transform;
 			Physics.ResetState();
 			Camera.ResetState();
