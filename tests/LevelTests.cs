@@ -156,10 +156,13 @@ namespace Crossing.Tests
         public void SpawnsPlacePassGoalsThatDrivingThroughCompletes()
         {
             StartRun();
-            var modules = Road.SpawnedModules.Skip(1);
-            Assert.All(modules, m => Assert.Equal(m.transform.position + new Vector3(0, 0, 20), m.GetComponentInChildren<PassGoal>().transform.position));
-            var goal = modules.First().GetComponentInChildren<PassGoal>();
-            Go(60);
+            var modules = Road.SpawnedModules.Skip(1).ToArray();
+            // Each spawn takes its chance once, so some modules have no goal.
+            var withGoal = modules.Where(m => m.GetComponentInChildren<PassGoal>()).ToArray();
+            Assert.InRange(withGoal.Length, 1, modules.Length - 1);
+            Assert.All(withGoal, m => Assert.Equal(m.transform.position + new Vector3(0, 0, 20), m.GetComponentInChildren<PassGoal>().transform.position));
+            var goal = withGoal[0].GetComponentInChildren<PassGoal>();
+            Go(goal.transform.position.z);
             Assert.True(goal.Completed);
             Assert.Equal(100, LevelScore.Instance.Score);
             Assert.Equal(5, LevelScore.Instance.Coins);
@@ -185,6 +188,13 @@ namespace Crossing.Tests
             var car = PlayerCar.Instance;
             var far = Park(new Vector3(-20, 0, 5), false);
             var near = Park(car.transform.position, true);
+            // A collider on the pedestrian layer that is no pedestrian is passed over.
+            Host.Build(() =>
+            {
+                var hydrant = Add<SphereCollider>("Hydrant", near.transform, new Vector3(-3, 0, 0));
+                hydrant.isTrigger = true;
+                hydrant.gameObject.layer = 9;
+            });
             Park(new Vector3(20, 0, 5), false);
             car.Rigidbody.velocity = new Vector3(0, 0, 3);
             Host.Run(0.1f);

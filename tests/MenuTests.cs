@@ -193,6 +193,8 @@ namespace Crossing.Tests
             Tap(KeyCode.RightArrow);
             Assert.Equal("NOT ENOUGH COINS", Buy(hats));
             Assert.False(hats.BuyButton.interactable || hats.PlayButton.interactable);
+            Tap(KeyCode.Return);
+            Assert.Same(hats, Menu.CurrentScreen);
             GameBackend.Purchase(GameScenes.HatIds[0]);
             ServiceManager.Instance.DataService.RefreshData();
             Tap(KeyCode.LeftArrow);

@@ -221,6 +221,22 @@ public class PropTests : GameTest
     }
 
     [Fact]
+    public void BreakAfterTheHitWasReportedIsReportedInTurn()
+    {
+        StartRun();
+        var actor = Actor(Ahead(2.6f), "Bin");
+        var joint = actor.gameObject.AddComponent<FixedJoint>();
+        Host.Press(KeyCode.W);
+        Host.Run(0.5f);
+        Host.Release(KeyCode.W);
+        Host.Run(2);
+        joint.breakForce = 1;
+        Throw(actor.transform.position + new Vector3(3, 0, 0), new Vector3(-10, 0, 0));
+        Host.Run(2);
+        Assert.Equal(new[] { "Hit", "Break" }, LevelScore.Instance.Events.Select(e => e.Text));
+    }
+
+    [Fact]
     public void ChainSpreadsOnlyFromImportantFastStrikers()
     {
         StartRun();
@@ -271,6 +287,10 @@ public class PropTests : GameTest
         Assert.Equal(2, Clones("Shell").Length);
         Assert.Equal(2, Clones("MuzzleFlash").Length);
         Assert.Equal(3, Clones("Shell")[0].transform.position.z, 3);
+        // With no cooldown it fires again at once.
+        Car.GetComponent<Fire>().Cooldown = 0;
+        Host.Run(1.2f);
+        Assert.True(Clones("Shell").Length > 4);
     }
 
     [Fact]

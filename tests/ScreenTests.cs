@@ -69,7 +69,10 @@ namespace Crossing.Tests
             left.OnPointerExit(p);
             Host.Frame();
             Assert.Equal((0f, 0f), (car.throttle, car.steer));
+            gas.OnPointerDown(p);
             gas.GetComponent<Button>().interactable = false;
+            gas.OnPointerUp(p);
+            Assert.False(ControlButton.Gas);
             gas.OnPointerDown(p);
             Assert.False(ControlButton.Gas);
         }
@@ -207,11 +210,8 @@ namespace Crossing.Tests
             Host.Click(share.PhotoRightButton);
             Host.Frame();
             Assert.Equal(new[] { true, false }, cards.Select(c => Shown(c.SaveButton)));
-            var before = Directory.GetFiles(".", "*.png");
             Host.Click(cards[0].SaveButton);
-            var saved = Directory.GetFiles(".", "*.png").Except(before).ToArray();
-            saved.ToList().ForEach(File.Delete);
-            Assert.Single(saved);
+            Assert.Single(Directory.GetFiles(Host.DataPath, "*.png"));
 
             Host.Click(share.RetryButton);
             Host.Frame();
@@ -318,6 +318,11 @@ namespace Crossing.Tests
             car.Speak("Again");
             Assert.Equal(new[] { "Again" }, Bubbles());
             Assert.Same(bubble, pool.GetComponentInChildren<DialogEffect>());
+            var spot = car.transform.position + new Vector3(5, 0, 20);
+            bubble.Initialize(spot, "There", Color.white);
+            Host.Run(1.5f);
+            target = EffectInterface.Instance.WorldToInterfacePosition(spot).Value;
+            Assert.True(Vector3.Distance(target, bubble.transform.localPosition) < 5f);
         }
 
         [Fact]
@@ -331,11 +336,13 @@ namespace Crossing.Tests
                 dialog.ExitLines = new[] { "Off we go" };
                 dialog.MinSpeakTime = dialog.MaxSpeakTime = 0.5f;
                 GameScenes.Add<Car>("Car", dialog.transform);
+                GameScenes.Add<Car>("Car", GameScenes.Add<IntroDialog>("Quiet").transform);
             });
             Host.Run(0.6f);
             Assert.Equal(new[] { "Taxi!" }, Bubbles());
             CrossingCamera.Instance.FinishIntro();
             Assert.Equal(new[] { "Off we go" }, Bubbles());
+            Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
             Host.Run(2.5f);
             Assert.Empty(Bubbles());
         }

@@ -46,6 +46,7 @@ namespace Crossing.Effects
         }
         public void Initialize(Vector3 position, string line, Color color)
         {
+            TargetTransform = null;
             TargetPosition = position;
             desiredPosition = rectTransform.localPosition;
             text.text = line;

@@ -170,7 +170,8 @@ namespace Crossing.Interface
 
             hatAttachments.AddRange(allhats);
 
-            // Forgets discarded hats from a previous visit; their objects are not destroyed here.
+            // Clears away discarded hats from a previous visit.
+            attachmentHistory.ForEach(a => { if (a) Destroy(a.gameObject); });
             attachmentHistory.Clear();
 
             StartCoroutine(ChangeAttachment(AttachmentSlot.Hat, hatAttachments[0]));
@@ -186,12 +187,12 @@ namespace Crossing.Interface
             }
 
             // Controls
-            if (InputWrapper.Instance.Forward)
+            if (InputWrapper.Instance.Forward && (!PlayButton || PlayButton.interactable))
             {
                 Play();
                 return;
             }
-            else if (InputWrapper.Instance.Back)
+            else if (InputWrapper.Instance.Back && (!BackButton || BackButton.interactable))
             {
                 Back();
                 return;

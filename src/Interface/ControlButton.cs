@@ -145,13 +145,7 @@ namespace Crossing.Interface
 
         private void OnUp(BaseEventData data)
         {
-            // This also skips the release, so if a button is disabled while held, its flag stays
-            // true until Reset.
-            if (!Button.interactable)
-            {
-                return;
-            }
-
+            // A release always clears the flag, even of a button disabled while held.
             if (Control == ControlType.Gas)
             {
                 Gas = false;

@@ -125,7 +125,7 @@ namespace Crossing.Interface {
 						var bytes = ScoreEvent.Screenshot.EncodeToPNG();
 						
 						// The name is the current tick count, so each save gets a new file.
-						System.IO.File.WriteAllBytes(DateTime.Now.Ticks + ".png", bytes);
+						System.IO.File.WriteAllBytes(Application.persistentDataPath + "/" + DateTime.Now.Ticks + ".png", bytes);
 					}
 				});
 			}

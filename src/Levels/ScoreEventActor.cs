@@ -74,6 +74,8 @@ namespace Crossing.Levels
 				var score = new ScoreEvent(transform.position, tempScore, tempText, tempAssistScore, tempAssistText, null, ScreenshotGraceTime);
 				LevelScore.Instance.AddTemp(score);
 				lastHitTime = null;
+				tempScore = tempAssistScore = 0;
+				tempText = tempAssistText = null;
 			}
 		}
 
@@ -89,6 +91,7 @@ namespace Crossing.Levels
 				tempText = BreakScoreText;
 				tempAssistScore = Origin.AssistScore;
 				tempAssistText = Origin.Name;
+				lastHitTime = Time.time;
 			}
 		}
 

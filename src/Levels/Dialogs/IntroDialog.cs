@@ -38,8 +38,8 @@ namespace Crossing.Levels.Dialogs
 
         private void OnStateExit(State state)
         {
-            // Exits from any state other than LevelIntro are ignored.
-            if (state != State.LevelIntro)
+            // Exits from any state other than LevelIntro, and intros with no exit lines, are ignored.
+            if (state != State.LevelIntro || ExitLines.Length == 0)
             {
                 return;
             }

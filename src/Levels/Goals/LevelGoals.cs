@@ -50,7 +50,7 @@ namespace Crossing.Levels.Goals
             
             // Spawn Cleanup
             Spawns.ForEach(s => Destroy(s));
-            Spawns.ForEach(s => s.Spawn());
+            Spawns.ForEach(s => { if (Random.value < GetChanceToSpawn()) s.Spawn(); });
         }
 
         private float GetChanceToSpawn()

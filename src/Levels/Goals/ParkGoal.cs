@@ -91,7 +91,7 @@ namespace Crossing.Levels.Goals
 
                 // Each dead pedestrian is handled once, tracked in deadPedestrians. It calls
                 // TimeManager only if the pedestrian lies within range of the player.
-                if (PlayerCar.Instance && !PlayerCar.Instance.Exploded && !PlayerCar.Instance.Exploding && pedestrian.Dead && !deadPedestrians.Contains(pedestrian))
+                if (PlayerCar.Instance && !PlayerCar.Instance.Exploded && !PlayerCar.Instance.Exploding && pedestrian && pedestrian.Dead && !deadPedestrians.Contains(pedestrian))
                 {
                     deadPedestrians.Add(pedestrian);
                     float distSqr = Vector3.SqrMagnitude(pedestrian.transform.position - PlayerCar.Instance.transform.position);

@@ -37,8 +37,7 @@ namespace Crossing.Levels.Traffic.Abilities
 		// Update is called once per frame
 		public virtual void Update () 
 		{
-			// Available becomes true only once Timer crosses zero; a Cooldown of zero leaves it
-			// false.
+			// Available becomes true once Timer reaches zero.
 			if (Timer > 0f)
 			{
 				Available = false;
@@ -49,6 +48,10 @@ namespace Crossing.Levels.Traffic.Abilities
 				{
 					Available = true;
 				}
+			}
+			else
+			{
+				Available = true;
 			}
 		}
 
