@@ -43,13 +43,9 @@ namespace Crossing.Levels.Traffic.Abilities
 				Available = false;
 
 				Timer -= Time.deltaTime;
-
-				if (Timer <= 0f)
-				{
-					Available = true;
-				}
 			}
-			else
+
+			if (Timer <= 0f)
 			{
 				Available = true;
 			}
