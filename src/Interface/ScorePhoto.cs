@@ -117,8 +117,8 @@ namespace Crossing.Interface {
 				SaveButton.onClick.AddListener(() => {
 					if (Application.platform == RuntimePlatform.WebGLPlayer) {
 						var bytes = ScoreEvent.Screenshot.EncodeToPNG();
-						var proServe = "data:image/png;base64," + Convert.ToBase64String(bytes);
-						var eval = string.Format("window.open('{0}', '_blank')", proServe);
+						var dataUri = "data:image/png;base64," + Convert.ToBase64String(bytes);
+						var eval = string.Format("window.open('{0}', '_blank')", dataUri);
 
 						Application.ExternalEval(eval);
 					} else  {

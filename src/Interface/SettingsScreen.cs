@@ -108,14 +108,14 @@ namespace Crossing.Interface {
 
 				InputTypeButton.onClick.AddListener(() => {
 					int inputIndex = (int)Settings.Values.InputType;
-					int inputNames = Enum.GetNames(typeof(InputType)).Length;
+					int inputTypeCount = Enum.GetNames(typeof(InputType)).Length;
 				
 					// The choice wraps around the enum. With three types, index 2 goes to 0.
-					inputIndex = (inputIndex + 1) % inputNames;
+					inputIndex = (inputIndex + 1) % inputTypeCount;
 					
 					// Don't allow mouse on mobile platforms.
 					if (Application.isMobilePlatform == true && inputIndex == (int)InputType.Mouse) {
-						inputIndex = (inputIndex + 1) % inputNames;
+						inputIndex = (inputIndex + 1) % inputTypeCount;
 					}
 					Settings.Values.InputType = (InputType)inputIndex;
 				});

@@ -55,18 +55,16 @@ namespace Crossing.Levels.Props
 
 				if (PlayerCar.Instance)
 				{
-					var colliders1 = PlayerCar.Instance.GetComponentsInChildren<Collider>();
-					var colliders2 = this.GetComponentsInChildren<Collider>();
+					var playerColliders = PlayerCar.Instance.GetComponentsInChildren<Collider>();
+					var propColliders = this.GetComponentsInChildren<Collider>();
 
-					// Loops are named crosswise, but every prop collider is paired with every
-					// player collider either way.
-					foreach (var collider1 in colliders2)
+					foreach (var propCollider in propColliders)
 					{
-						foreach (var collider2 in colliders1)
+						foreach (var playerCollider in playerColliders)
 						{
 							// Lets the player drive through the prop once it has lingered, instead
 							// of snagging on debris.
-							Physics.IgnoreCollision(collider1, collider2);
+							Physics.IgnoreCollision(propCollider, playerCollider);
 						}
 					}
 				}
