@@ -239,9 +239,7 @@ namespace Crossing.Cameras
                 {
 
                     // Compute Direction
-                    Vector3 direction;
-                    var castDirection = desiredPosition - lastTargetPosition;
-                    direction = castDirection.normalized;
+                    var direction = (desiredPosition - lastTargetPosition).normalized;
 
                     // Cast Ray
                     RaycastHit hitInfo;

@@ -126,8 +126,7 @@ namespace Crossing.Levels.Goals
                 CrossingCamera.Instance.ChangePosition(CameraPosition.CameraPositionGroup.CarIngame, false);
 
                 // Example: 3 waiting pedestrians add 3 coins here, on top of Coins from Complete.
-                int free = pedestrians.Count;
-                LevelScore.Instance.AddCoin(free);
+                LevelScore.Instance.AddCoin(pedestrians.Count);
 
                 pedestrians.ForEach(p =>
                     {
