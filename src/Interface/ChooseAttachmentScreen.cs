@@ -65,40 +65,40 @@ namespace Crossing.Interface
 
             if (BackButton)
             {
-                BackButton.onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
+                BackButton.onClick.AddListener(() =>
                 {
 					Back();
-                }));
+                });
             }
 
             if (NextButton)
             {
-                NextButton.onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
+                NextButton.onClick.AddListener(() =>
                 {
 					Right();
-                }));
+                });
             }
 			if (PreviousButton)
 			{
-				PreviousButton.onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
+				PreviousButton.onClick.AddListener(() =>
 				{
 					Left();
-				}));
+				});
 			}
 
 			if (PlayButton)
 			{
-				PlayButton.onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
+				PlayButton.onClick.AddListener(() =>
 				{
 					Play();
-				}));
+				});
 			}
 
             if (BuyButton)
             {
                 buyButtonText = BuyButton.GetComponentInChildren<Text>();
                 buyButtonImage = BuyButton.GetComponentInChildren<Image>();
-                BuyButton.onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
+                BuyButton.onClick.AddListener(() =>
                 {
                     // Reads the hat currently on the car, which is the spawned instance, and
                     // passes its StoreItem to the purchase.
@@ -149,7 +149,7 @@ namespace Crossing.Interface
 							}
 						});
 					}
-				}));
+				});
             }
         }
 

@@ -33,34 +33,34 @@ namespace Crossing.Interface
 
             if (LeftButton)
             {
-                LeftButton.onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
+                LeftButton.onClick.AddListener(() =>
                 {
 					Left();
-                }));
+                });
             }
 
             if (RightButton)
             {
-                RightButton.onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
+                RightButton.onClick.AddListener(() =>
                 {
 					Right();
-                }));
+                });
             }
 
             if (BackButton)
             {
-                BackButton.onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
+                BackButton.onClick.AddListener(() =>
                 {
 					Back();
-                }));
+                });
             }
 
             if (NextButton)
             {
-                NextButton.onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
+                NextButton.onClick.AddListener(() =>
                 {
                     Next();
-                }));
+                });
             }
         }
 
